@@ -1,0 +1,76 @@
+// DorvaBex
+// Creates a procedurally generated 2d sidescroller
+// containing trading and mining elements
+#region Using Statements
+using System;
+#endregion
+
+namespace DorvaBex
+{
+#if WINDOWS || XBOX
+
+    static class Program
+    {
+        public static Random
+            Rand = new Random();
+
+        public static string
+            Name = "a c  i   d /// d r i f t :: s o l a r";
+
+        public static bool
+            drawMessage = false;
+
+        public static string
+            message = string.Empty;
+
+        private const int 
+            ASCII = 97;
+
+        private const string
+                a = "SpaceTile",
+                b = "MarsTile",
+                c = "JupiterTile",
+                d = "SunTile";
+        static void Main(string[] args)
+        {
+            using (Core game = new Core())
+            {
+                game.Run();
+            }
+        }
+
+        public static int GetTextureSlot(string mn)
+        {
+            int n = (int)mn[0];
+            int r = n - ASCII;
+            return r;
+        }
+
+        public static char GetTextureName(int slot)
+        {
+            int l = (int)(ASCII + slot);
+            char c = (char)l;
+            return c;
+        }
+
+        public static bool IsNotEnvironmentTile(string name)
+        {
+            if (name != a && name != b && name != c && name != d)
+                return true;
+            else
+                return false;
+        }
+
+        public static bool IsPlanetTile(string name)
+        {
+            if (name == b)
+                return true;
+            else if (name == c)
+                return true;
+            else
+                return false;
+        }
+    }
+
+#endif
+}
