@@ -36,6 +36,9 @@ namespace DorvaBex
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
             graphics.PreferMultiSampling = true;
+            // With no device yet MonoGame asks for 32 samples, more than most drivers give.
+            graphics.PreparingDeviceSettings += (s, e) =>
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
 
             graphics.ApplyChanges();
 
