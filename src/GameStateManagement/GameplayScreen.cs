@@ -544,6 +544,10 @@ namespace GameStateManagement
             //check to see if we are at the target
             if (ScreenManager.Player.GoingToWayPoint)
             {
+                // head for the waypoint, turning the grid from its unrotated layout
+                ScreenManager.Player.Rotation = 0;
+                ScreenManager.Player.RestoreOriginalGridPositions();
+                ScreenManager.Player.Rotate(MathHelper.ToRadians(mobManager.GetDegreeToTarget(ScreenManager.Player.Pos, ScreenManager.Player.WayPoint)));
                 //get some speed going
                 ScreenManager.Player.Accelerate(0.01f);
                 // A 48x48 box starting 16 units up-left of the waypoint; the ship counts as
@@ -555,6 +559,7 @@ namespace GameStateManagement
                     //you stop at the waypoint
                     ScreenManager.Player.Acceleration = 0;
                     ScreenManager.Player.GoingToWayPoint = false;
+                    Program.drawMessage = false;
                 }
             }//controls
             else

@@ -99,9 +99,6 @@ namespace GameStateManagement
             repairMenuEntry.Selected += RepairMenuEntrySelected;
             upgradeMenuEntry.Selected += upgradeMenuEntrySelected;
             shipyardMenuEntry.Selected += ShipyardMenuEntrySelected;
-            // Second subscription of the same handler, so one selection of the trade entry runs
-            // SellMenuEntrySelected twice and pushes two TradeScreens.
-            sellMenuEntry.Selected += SellMenuEntrySelected;
             retire1MenuEntry.Selected += CheapRetireMenuEntrySelected;
             retire2MenuEntry.Selected += ExpensiveRetireMenuEntrySelected;
             backMenuEntry.Selected += OnCancel;
@@ -285,6 +282,9 @@ namespace GameStateManagement
 
             ScreenManager.Player.WayPointName = Planets[index];
             ScreenManager.Player.WayPoint = Locations[index];
+            ScreenManager.Player.GoingToWayPoint = true;
+            DorvaBex.Program.message = Global.strings[1];
+            DorvaBex.Program.drawMessage = true;
             SetMenuEntryText(ScreenManager.Player);
         }
 
