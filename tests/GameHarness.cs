@@ -28,6 +28,10 @@ namespace DorvaBex.Tests
             Environment.SetEnvironmentVariable("EASYSTORAGE_ROOT", SaveFolder);
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
 
+            // Core fills these shared lists; a game before this one in the process filled them too.
+            Global.sfxRadio.Clear();
+            Global.UIPositions.Clear();
+            Global.strings.Clear();
             Game = new Core();
             typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { keys });
@@ -131,6 +135,14 @@ namespace DorvaBex.Tests
             WaitFor<PopupBoxScreen>();
             Press(Keys.Enter);
             return WaitFor<GameplayScreen>();
+        }
+
+        /// <summary>
+        /// Reads a private field of one of the game's objects.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
         }
 
         public bool ExitRequested
