@@ -383,6 +383,7 @@ namespace GameStateManagement
                                 for (int t = 0; t <= 6; t++)
                                     //elements
                                     ScreenManager.Player.Elements[t] = Convert.ToInt32(reader.ReadLine());
+                                ScreenManager.Player.UpdateElements();
                                 // The map is read as exactly MapWidth lines (1024), one per row,
                                 // after the 5 planet lines and 7 element lines; a shorter file
                                 // leaves null rows for gameworld.Load.
