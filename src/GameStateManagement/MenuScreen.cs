@@ -119,7 +119,7 @@ namespace GameStateManagement
 
             // While fading, the entries slide in from the side.
             float offset = (float)Math.Pow(TransitionPosition, 2) * 256;
-            Vector2 position = isMainMenu ? new Vector2(0, 500) : new Vector2(100, 175);
+            Vector2 position = isMainMenu ? new Vector2(0, 520) : new Vector2(100, 175);
 
             spriteBatch.Begin();
 
