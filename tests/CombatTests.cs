@@ -39,6 +39,7 @@ namespace DorvaBex.Tests
                 MobManager mobs;
                 CombatScreen combat = Fight(h, out enemy, out mobs);
                 int count = mobs.Mobs.Count;
+                enemy.SetDamage((int)enemy.Structure - 1);
 
                 h.Hold(Keys.Space);
                 h.RunUntil(() => { LineUp(combat); return enemy.Structure <= 0; });
