@@ -13,10 +13,7 @@ namespace DorvaBex.Tests
         static CombatScreen Fight(GameHarness h, out Entity enemy, out MobManager mobs)
         {
             enemy = EncounterTests.MeetEnemy(h, out mobs);
-            h.Press(Keys.Enter);
-            h.WaitFor<MessageBoxScreen>();
-            h.Press(Keys.Enter);
-            CombatScreen combat = h.WaitFor<CombatScreen>();
+            CombatScreen combat = EncounterTests.Attack(h);
             h.RunUntil(() => !GameHarness.Field<bool>(combat, "tickingDown"));
             return combat;
         }

@@ -29,6 +29,17 @@ namespace DorvaBex.Tests
         }
 
         /// <summary>
+        /// Chooses attack in the encounter and confirms it.
+        /// </summary>
+        internal static CombatScreen Attack(GameHarness h)
+        {
+            h.Press(Keys.Enter);
+            h.WaitFor<MessageBoxScreen>();
+            h.Press(Keys.Enter);
+            return h.WaitFor<CombatScreen>();
+        }
+
+        /// <summary>
         /// A seed whose first two rolls of 1 to 99 let the player flee or not.
         /// </summary>
         static int FleeSeed(bool escapes)
@@ -49,10 +60,7 @@ namespace DorvaBex.Tests
             {
                 MobManager mobs;
                 Entity enemy = MeetEnemy(h, out mobs);
-                h.Press(Keys.Enter);
-                h.WaitFor<MessageBoxScreen>();
-                h.Press(Keys.Enter);
-                CombatScreen combat = h.WaitFor<CombatScreen>();
+                CombatScreen combat = Attack(h);
                 Assert.Same(enemy, GameHarness.Field<Entity>(combat, "enemy"));
             }
         }
