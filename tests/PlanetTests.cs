@@ -22,9 +22,8 @@ namespace DorvaBex.Tests
         {
             using (GameHarness h = new GameHarness())
             {
-                Entity ship = h.Screens.Player;
                 h.NewGame();
-                ship = h.Screens.Player;
+                Entity ship = h.Screens.Player;
                 ship.CurrentFuel = 5;
                 ship.SetDamage(10);
                 ship.ChangeCredits(50000 - 2500);

@@ -65,7 +65,7 @@ namespace DorvaBex.Tests
             string next;
             while ((next = barge.NextBlock()) != "")
                 blocks += next;
-            Assert.Equal("tytssssssSxs".ToLower(), blocks);
+            Assert.Equal("tyt" + "sss" + "sss" + "sxs", blocks);
             Assert.Equal("", barge.NextBlock());
         }
 
