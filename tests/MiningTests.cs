@@ -13,19 +13,31 @@ namespace DorvaBex.Tests
         static readonly Keys[] prompts = { Keys.A, Keys.B, Keys.X, Keys.Y };
 
         /// <summary>
-        /// Puts the ship over the first asteroid tile found on the map.
+        /// Puts the ship over the first asteroid tile found on the map, or over the one that starts
+        /// the longest run of asteroid tiles along a row.
         /// </summary>
-        internal static void FlyToAsteroid(GameHarness h, GameplayScreen game)
+        internal static void FlyToAsteroid(GameHarness h, GameplayScreen game, bool widest = false)
         {
             GameWorld world = GameHarness.Field<GameWorld>(game, "gameworld");
+            Point best = Point.Zero;
+            int bestRun = 0;
             for (int x = 8; x < 1000; x++)
                 for (int y = 8; y < 1000; y++)
-                    if (world.Tiles[x, y].Name != "SpaceTile")
+                    if (Program.IsNotEnvironmentTile(world.Tiles[x, y].Name) && !Program.IsNotEnvironmentTile(world.Tiles[x - 1, y].Name))
                     {
-                        h.Screens.Player.Pos = new Vector2(x * 16, y * 16) - h.Screens.Player.CenterPoint;
-                        h.Frame();
-                        return;
+                        int run = 0;
+                        while (Program.IsNotEnvironmentTile(world.Tiles[x + run, y].Name))
+                            run++;
+                        if (run > bestRun)
+                        {
+                            best = new Point(x, y);
+                            bestRun = run;
+                        }
+                        if (!widest)
+                            x = y = 1000;
                     }
+            h.Screens.Player.Pos = new Vector2(best.X * 16, best.Y * 16) - h.Screens.Player.CenterPoint;
+            h.Frame();
         }
 
         [Fact]
@@ -51,6 +63,31 @@ namespace DorvaBex.Tests
                 string report = GameHarness.Field<string>(h.Top, "message");
                 Assert.Contains("+ ", report);
                 Assert.Equal(mined.ToString(), ship.StrElements.Select(int.Parse).Sum().ToString());
+            }
+        }
+
+        [Fact]
+        public void AGameQuitOverAWideAsteroidLeavesNoTileInTheNextGamesRound()
+        {
+            using (GameHarness h = new GameHarness())
+            {
+                FlyToAsteroid(h, h.NewGame(), true);
+                h.Press(Keys.Escape);
+                h.WaitFor<PauseMenuScreen>();
+                h.Choose(2);
+                h.WaitFor<MessageBoxScreen>();
+                h.Press(Keys.Enter);
+                h.WaitFor<MainMenuScreen>();
+                h.Choose(0);
+                h.WaitFor<PopupBoxScreen>();
+                h.Press(Keys.Enter);
+
+                GameplayScreen game = h.WaitFor<GameplayScreen>();
+                FlyToAsteroid(h, game);
+                h.Press(Keys.X);
+                Block[,] round = GameHarness.Field<Block[,]>(h.WaitFor<MiningScreen>(), "asteroid");
+                Block[] blocks = GameHarness.Field<Block[]>(game, "allBlocks");
+                Assert.All(round.Cast<Block>(), tile => Assert.Contains(tile, blocks));
             }
         }
     }

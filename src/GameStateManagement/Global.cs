@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -31,8 +32,13 @@ namespace GameStateManagement
 
         /// <summary>
         /// GameWorld.DrawMap copies the asteroid in view into this grid; it matches the size of
-        /// GameplayScreen's asteroidTiles.
+        /// GameplayScreen's asteroidTiles. It comes back empty each time, so no cell of an earlier
+        /// asteroid, or of an earlier game, is left in it.
         /// </summary>
-        public static Block[,] blankTiles = new Block[128, 128];
+        public static Block[,] blankTiles
+        {
+            get { Array.Clear(tiles, 0, tiles.Length); return tiles; }
+        }
+        static Block[,] tiles = new Block[128, 128];
     }
 }
