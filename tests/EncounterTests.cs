@@ -22,6 +22,7 @@ namespace DorvaBex.Tests
             ship.Pos = ship.SpawnPos + new Vector2(3000, 3000);
             int index = mobs.Mobs.FindIndex(m => m.MyShip.ConcatName != null);
             Entity enemy = mobs.Mobs[index].MyShip;
+            GameHarness.ParkEnemies(mobs, ship.Pos, enemy);
             enemy.Pos = ship.Pos - new Vector2(20, 20);
             mobs.MobEndPositions[index] = ship.Pos + new Vector2(5000, 5000);
             h.WaitFor<EncounterScreen>();

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DorvaBex;
+using DorvaBex.Objects;
 using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -135,6 +136,18 @@ namespace DorvaBex.Tests
             WaitFor<PopupBoxScreen>();
             Press(Keys.Enter);
             return WaitFor<GameplayScreen>();
+        }
+
+        /// <summary>
+        /// Moves every enemy but the one given to the far side of the map from a position, so that
+        /// no other enemy meets the ship while a test runs.
+        /// </summary>
+        public static void ParkEnemies(MobManager mobs, Vector2 near, Entity except = null)
+        {
+            Vector2 far = new Vector2((near.X + 8192) % 16384, (near.Y + 8192) % 16384);
+            foreach (DorvaBex.AI.Mob mob in mobs.Mobs)
+                if (mob.MyShip.ConcatName != null && mob.MyShip != except)
+                    mob.MyShip.Pos = far;
         }
 
         /// <summary>

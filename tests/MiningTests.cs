@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Linq;
 using DorvaBex.Objects;
 using GameStateManagement;
@@ -48,11 +49,14 @@ namespace DorvaBex.Tests
                 GameplayScreen game = h.NewGame();
                 FlyToAsteroid(h, game);
                 h.Press(Keys.X);
-                MiningScreen mining = h.WaitFor<MiningScreen>();
+                h.RunUntil(() => h.Top is MiningScreen);
+                MiningScreen mining = (MiningScreen)h.Top;
 
+                // The round rolls the next prompt in its update, before it reads the keys, so a key
+                // is pressed only while the current column has time left.
                 h.RunUntil(() =>
                 {
-                    if (h.Top == mining)
+                    if (h.Top == mining && GameHarness.Field<Stopwatch>(mining, "watch").Elapsed.TotalSeconds < 0.7)
                         h.Press(prompts[GameHarness.Field<int>(mining, "REGBtn")]);
                     return h.Top is PopupBoxScreen;
                 }, 60);

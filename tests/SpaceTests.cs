@@ -100,8 +100,9 @@ namespace DorvaBex.Tests
         {
             using (GameHarness h = new GameHarness())
             {
-                h.NewGame();
+                GameplayScreen game = h.NewGame();
                 Entity ship = h.Screens.Player;
+                GameHarness.ParkEnemies(GameHarness.Field<MobManager>(game, "mobManager"), ship.Pos);
                 ship.WayPoint = ship.Pos + new Vector2(-600, 400);
                 ship.GoingToWayPoint = true;
 
