@@ -3,24 +3,15 @@ using Microsoft.Xna.Framework.Media;
 namespace GameStateManagement
 {
     /// <summary>
-    /// End screen after retiring to a private moon, the twin of CheapRetireScreen.
+    /// End screen after retiring to a private moon: CheapRetireScreen's music and way back to the
+    /// main menu, under its own title and a larger background.
     /// </summary>
-    class ExpensiveRetireScreen : MenuScreen
+    class ExpensiveRetireScreen : CheapRetireScreen
     {
-        Song menutheme;
-        public ExpensiveRetireScreen(Song pausetheme, Song theme) : base("You retired to a private moon!")
+        public ExpensiveRetireScreen(Song pausetheme, Song theme) : base(pausetheme, theme)
         {
-            MenuEntry quitGameMenuEntry = new MenuEntry("return to main menu");
-            menutheme = theme;
-            quitGameMenuEntry.Selected += QuitGameMenuEntrySelected;
-            MenuEntries.Add(quitGameMenuEntry);
-            MediaPlayer.Play(pausetheme);
-            MediaPlayer.IsRepeating = true;
+            menuTitle = "You retired to a private moon!";
             planetNum = 2;
-        }
-        void QuitGameMenuEntrySelected(object sender, PlayerIndexEventArgs e)
-        {
-            LoadingScreen.Load(ScreenManager, false, null, backgroundTexture, new GameScreen[] { new MainMenuScreen(menutheme) });
         }
     }
 }

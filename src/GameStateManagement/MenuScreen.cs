@@ -14,7 +14,7 @@ namespace GameStateManagement
     {
         List<MenuEntry> menuEntries = new List<MenuEntry>();
         int selectedEntry = 0;
-        string menuTitle;
+        protected string menuTitle;
 
         /// <summary>
         /// Main-menu style: the entries are centred in the lower half, below the screen's own
