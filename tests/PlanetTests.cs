@@ -39,6 +39,7 @@ namespace DorvaBex.Tests
                 h.Choose(2);
                 Assert.Equal(2, ship.LaserWidth);
                 Assert.Equal(50000 - 175 - 20000, ship.Credits);
+                Assert.Equal("Upgrade miner laser to Level 3: 30000 cr.", GameHarness.Field<MenuEntry>(h.Top, "upgradeMenuEntry").Text);
                 h.Choose(1);
                 Assert.Equal("Planet Manhattan", ship.WayPointName);
                 Assert.True(ship.GoingToWayPoint);

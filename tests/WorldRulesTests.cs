@@ -78,6 +78,7 @@ namespace DorvaBex.Tests
                 MobManager mobs = GameHarness.Field<MobManager>(game, "mobManager");
                 Entity player = new Entity();
                 int attacking = -1;
+                GameHarness.ParkEnemies(mobs, mobs.Mobs[0].MyShip.Pos);
 
                 player.Pos = mobs.Mobs[0].MyShip.Pos + new Vector2(10, 10);
                 mobs.Update(player, ref attacking);
@@ -102,6 +103,7 @@ namespace DorvaBex.Tests
                 Assert.NotEqual(enemyShip.Pos, mobs.MobEndPositions[enemy]);
                 Assert.Equal(-1, attacking);
 
+                GameHarness.ParkEnemies(mobs, enemyShip.Pos, enemyShip);
                 player.Pos = enemyShip.Pos + new Vector2(30, 30);
                 mobs.Update(player, ref attacking);
                 Assert.Equal(enemy, attacking);

@@ -225,6 +225,7 @@ namespace GameStateManagement
 
                     //adapt Laserwidth
                     ScreenManager.Player.LaserWidth=ScreenManager.Player.LaserWidth+1;
+                    SetMenuEntryText(ScreenManager.Player);
                 }
             }
 
