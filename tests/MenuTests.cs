@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DorvaBex.Objects;
@@ -69,6 +70,11 @@ namespace DorvaBex.Tests
         public void ASavedGameLoadsBackFromTheMainMenu()
         {
             Guide.SimulateTrialMode(false);
+            // Saved under a locale that writes decimals with a comma.
+            CultureInfo locale = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
             try
             {
                 using (GameHarness h = new GameHarness())
@@ -77,7 +83,7 @@ namespace DorvaBex.Tests
                     Entity ship = h.Screens.Player;
                     ship.ChangeCredits(1234);
                     ship.Elements[3] = 7;
-                    ship.Pos = new Vector2(4321, 1234);
+                    ship.Pos = new Vector2(4321.5f, 1234.25f);
                     ship.WayPointName = "Planet Tokyo";
                     Vector2[] planets = GameHarness.Field<Vector2[]>(game, "PlanetLocations");
                     GameWorld world = GameHarness.Field<GameWorld>(game, "gameworld");
@@ -101,7 +107,7 @@ namespace DorvaBex.Tests
                     Assert.Equal(3734, back.Credits);
                     Assert.Equal(7, back.Elements[3]);
                     Assert.Equal("7", back.StrElements[3]);
-                    Assert.Equal(new Vector2(4321, 1234), back.Pos);
+                    Assert.Equal(new Vector2(4321.5f, 1234.25f), back.Pos);
                     Assert.Equal("Planet Tokyo", back.WayPointName);
                     Assert.Equal(planets, GameHarness.Field<Vector2[]>(loaded, "PlanetLocations"));
                     GameWorld loadedWorld = GameHarness.Field<GameWorld>(loaded, "gameworld");
@@ -112,6 +118,7 @@ namespace DorvaBex.Tests
             finally
             {
                 Guide.SimulateTrialMode(true);
+                CultureInfo.CurrentCulture = locale;
             }
         }
 

@@ -41,6 +41,25 @@ namespace DorvaBex.Tests
             h.Frame();
         }
 
+        /// <summary>
+        /// Opens a mining round over the asteroid under the ship and presses every prompt in time.
+        /// </summary>
+        static void MineEveryColumn(GameHarness h)
+        {
+            h.Press(Keys.X);
+            h.RunUntil(() => h.Top is MiningScreen);
+            MiningScreen mining = (MiningScreen)h.Top;
+
+            // The round rolls the next prompt in its update, before it reads the keys, so a key
+            // is pressed only while the current column has time left.
+            h.RunUntil(() =>
+            {
+                if (h.Top == mining && GameHarness.Field<Stopwatch>(mining, "watch").Elapsed.TotalSeconds < 0.7)
+                    h.Press(prompts[GameHarness.Field<int>(mining, "REGBtn")]);
+                return h.Top is PopupBoxScreen;
+            }, 60);
+        }
+
         [Fact]
         public void MiningAnAsteroidPutsOreInTheHoldAndListsIt()
         {
@@ -48,18 +67,7 @@ namespace DorvaBex.Tests
             {
                 GameplayScreen game = h.NewGame();
                 FlyToAsteroid(h, game);
-                h.Press(Keys.X);
-                h.RunUntil(() => h.Top is MiningScreen);
-                MiningScreen mining = (MiningScreen)h.Top;
-
-                // The round rolls the next prompt in its update, before it reads the keys, so a key
-                // is pressed only while the current column has time left.
-                h.RunUntil(() =>
-                {
-                    if (h.Top == mining && GameHarness.Field<Stopwatch>(mining, "watch").Elapsed.TotalSeconds < 0.7)
-                        h.Press(prompts[GameHarness.Field<int>(mining, "REGBtn")]);
-                    return h.Top is PopupBoxScreen;
-                }, 60);
+                MineEveryColumn(h);
 
                 Entity ship = h.Screens.Player;
                 int mined = ship.Elements.Sum();
@@ -67,6 +75,37 @@ namespace DorvaBex.Tests
                 string report = GameHarness.Field<string>(h.Top, "message");
                 Assert.Contains("+ ", report);
                 Assert.Equal(mined.ToString(), ship.StrElements.Select(int.Parse).Sum().ToString());
+            }
+        }
+
+        [Fact]
+        public void AsteroidsAtTheRightAndBottomMapEdgesAreMinedToTheEnd()
+        {
+            using (GameHarness h = new GameHarness())
+            {
+                GameplayScreen game = h.NewGame();
+                GameWorld world = GameHarness.Field<GameWorld>(game, "gameworld");
+                Block[] blocks = GameHarness.Field<Block[]>(game, "allBlocks");
+                Entity ship = h.Screens.Player;
+                // Carbon fills columns 1020-1023 of rows 500-503, and columns 500-502 of rows
+                // 1020-1023, in empty space.
+                for (int a = 1008; a < 1024; a++)
+                    for (int b = 496; b < 508; b++)
+                    {
+                        world.Tiles[a, b] = blocks[Program.GetTextureSlot(a >= 1020 && b >= 500 && b <= 503 ? "a" : "n")];
+                        world.Tiles[b, a] = blocks[Program.GetTextureSlot(a >= 1020 && b >= 500 && b <= 502 ? "a" : "n")];
+                    }
+
+                foreach (Point tile in new[] { new Point(1021, 501), new Point(501, 1021) })
+                {
+                    ship.Pos = new Vector2(tile.X * 16, tile.Y * 16) - ship.CenterPoint;
+                    GameHarness.ParkEnemies(GameHarness.Field<MobManager>(game, "mobManager"), ship.Pos);
+                    h.Frame();
+                    MineEveryColumn(h);
+                    h.Press(Keys.Enter);
+                    h.WaitFor<GameplayScreen>();
+                }
+                Assert.Equal(16 + 12, ship.Elements[ship.GetElement("Carbon")]);
             }
         }
 

@@ -40,7 +40,10 @@ namespace DorvaBex.Tests
                 Assert.Equal(2, ship.LaserWidth);
                 Assert.Equal(50000 - 175 - 20000, ship.Credits);
                 Assert.Equal("Upgrade miner laser to Level 3: 30000 cr.", GameHarness.Field<MenuEntry>(h.Top, "upgradeMenuEntry").Text);
+                Assert.Equal("Set travel waypoint to: Planet London", GameHarness.Field<MenuEntry>(h.Top, "waypointMenuEntry").Text);
                 h.Choose(1);
+                Assert.Equal("Planet London", ship.WayPointName);
+                h.Choose(0);
                 Assert.Equal("Planet Manhattan", ship.WayPointName);
                 Assert.True(ship.GoingToWayPoint);
 

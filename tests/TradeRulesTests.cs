@@ -115,6 +115,13 @@ namespace DorvaBex.Tests
             using (GameHarness h = new GameHarness())
             {
                 h.MainMenu();
+                HighScoreManager fresh = new HighScoreManager();
+                fresh.AddScore("Barge", 100);
+                fresh.AddScore("Hauler", 300);
+                fresh.AddScore("Falcon", 50);
+                Assert.Equal(new[] { "1. 300cr. with a Hauler", "2. 100cr. with a Barge", "3. 50cr. with a Falcon",
+                                     "4.  <empty>", "5.  <empty>" }, fresh.Read().Split('\n'));
+
                 HighScoreManager scores = new HighScoreManager();
                 scores.AddScore("Barge", 100);
                 scores.Write();

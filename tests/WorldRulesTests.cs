@@ -42,6 +42,8 @@ namespace DorvaBex.Tests
                 Assert.All(grid.Cast<Block>(), b => Assert.NotEqual(-1, new Entity().GetElement(b.Name)));
                 asteroid.Remove(ref blocks);
                 Assert.All(grid.Cast<Block>(), b => Assert.Equal("SpaceTile", b.Name));
+                // Only the large size makes an asteroid more than 5 tiles wide.
+                Assert.Contains(Enumerable.Range(0, 60).Select(i => new Asteroid(ref blocks).Width), width => width > 5);
 
                 GameWorld world = new GameWorld();
                 world.BlockW = world.BlockH = 256;

@@ -347,6 +347,7 @@ namespace GameStateManagement
                     {
                         playerMissiles.RemoveAt(i);
                         playerMissileRot.RemoveAt(i);
+                        i--;
                     }
                     else
                     {
@@ -369,6 +370,7 @@ namespace GameStateManagement
                     {
                         enemyMissiles.RemoveAt(i);
                         enemyMissileRot.RemoveAt(i);
+                        i--;
                     }
                     else
                     {
@@ -390,6 +392,7 @@ namespace GameStateManagement
                     myEffect.Trigger(new Vector2((int)playerMissiles[i].X, (int)playerMissiles[i].Y));
                     playerMissiles.RemoveAt(i);
                     playerMissileRot.RemoveAt(i);
+                    i--;
                     PlayExplosion();
                     // Damage scales with the ratio of the two ships' maximum structure and is
                     // capped at 10. For example, a ratio of 2 gives 24, which is clamped to 10.
@@ -407,6 +410,7 @@ namespace GameStateManagement
                     myEffect.Trigger(new Vector2((int)enemyMissiles[i].X, (int)enemyMissiles[i].Y));
                     enemyMissiles.RemoveAt(i);
                     enemyMissileRot.RemoveAt(i);
+                    i--;
                     PlayExplosion();
                     // Damage to the player uses the inverse ratio with a factor of 16 and no cap.
                     // A ratio of 2 gives 32.

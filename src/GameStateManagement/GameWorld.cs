@@ -201,7 +201,7 @@ namespace GameStateManagement
 
                         while (Program.IsNotEnvironmentTile(Tiles[x2, y].Name))
                         {
-                            if (x2 == 0 || x2 >= BlockW) break;
+                            if (x2 == 0 || x2 >= BlockW - 1) break;
                             x2++;  // iterate to next tile...
                         }
 
@@ -213,7 +213,7 @@ namespace GameStateManagement
 
                         while (Program.IsNotEnvironmentTile(Tiles[x, y2].Name))
                         {
-                            if (y2 == 0 || y2 >= BlockH) break;
+                            if (y2 == 0 || y2 >= BlockH - 1) break;
                             y2++;  // iterate to next tile...
                         }
 

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 using System.Diagnostics;
 using EasyStorage; //saving to xbox 360
 using ProjectMercury;
@@ -156,7 +157,7 @@ namespace GameStateManagement
         void LoadXMLBlockInfo()
         {
             picInfo = new TextureData[26];
-            XmlReader reader = XmlReader.Create(TitleContainer.OpenStream("GameData\\TextureData.xml"));
+            XmlReader reader = XmlReader.Create(TitleContainer.OpenStream("GameData\\TextureData.xml"), new XmlReaderSettings { CloseInput = true });
             int tNum = -1;
             //read up all xml data.
             //TextureData
@@ -358,14 +359,14 @@ namespace GameStateManagement
                                 string s = reader.ReadLine();
                                 //split x|y
                                 string[] values = s.Split(',');
-                                ScreenManager.Player.Pos = new Vector2((float)Convert.ToDouble(values[0]), (float)Convert.ToDouble(values[1]));
+                                ScreenManager.Player.Pos = new Vector2((float)Convert.ToDouble(values[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(values[1], CultureInfo.InvariantCulture));
                                 s = reader.ReadLine();
                                 values = s.Split(',');
-                                ScreenManager.Player.SpawnPos = new Vector2((float)Convert.ToDouble(values[0]), (float)Convert.ToDouble(values[1]));
+                                ScreenManager.Player.SpawnPos = new Vector2((float)Convert.ToDouble(values[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(values[1], CultureInfo.InvariantCulture));
                                 ScreenManager.Player.WayPointName = reader.ReadLine();
                                 s = reader.ReadLine();
                                 values = s.Split(',');
-                                ScreenManager.Player.WayPoint = new Vector2((float)Convert.ToDouble(values[0]), (float)Convert.ToDouble(values[1]));
+                                ScreenManager.Player.WayPoint = new Vector2((float)Convert.ToDouble(values[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(values[1], CultureInfo.InvariantCulture));
                                 //planets
                                 string st;
                                 String[] arr;
@@ -376,7 +377,7 @@ namespace GameStateManagement
                                 {
                                     st = reader.ReadLine();
                                     arr = st.Split(',');
-                                    PlanetLocations[t] = new Vector2((float)Convert.ToDouble(arr[0]), (float)Convert.ToDouble(arr[1]));
+                                    PlanetLocations[t] = new Vector2((float)Convert.ToDouble(arr[0], CultureInfo.InvariantCulture), (float)Convert.ToDouble(arr[1], CultureInfo.InvariantCulture));
                                 }
                                 // Seven element counts, indices 0 to 6, matching the seven
                                 // StrElements drawn in the HUD.
@@ -477,6 +478,7 @@ namespace GameStateManagement
         }
         public override void UnloadContent()
         {
+            MediaPlayer.MediaStateChanged -= MediaPlayer_MediaStateChanged;
             content.Unload();
         }
 
@@ -777,10 +779,10 @@ namespace GameStateManagement
             //UI's drawn after the viewmatrix/backgrounds/mobs etc.. UI before now
             spriteBatch.Begin();
             spriteBatch.Draw(uiGame, new Vector2((ScreenManager.GraphicsDevice.Viewport.Width / 2) - (uiGame.Width / 2), 550), Color.White);
-            // A fuel percent of exactly 75 or 25 falls through to the red branch.
+            // A fuel percent of exactly 75 is yellow; exactly 25 falls through to the red branch.
             if (ScreenManager.Player.GetFuelPercent() > 75)
                 spriteBatch.DrawString(uiFont, (ScreenManager.Player.GetFuel()), Global.UIPositions[0], Color.LimeGreen);
-            else if (ScreenManager.Player.GetFuelPercent() < 75 && ScreenManager.Player.GetFuelPercent() > 25)
+            else if (ScreenManager.Player.GetFuelPercent() <= 75 && ScreenManager.Player.GetFuelPercent() > 25)
                 spriteBatch.DrawString(uiFont, (ScreenManager.Player.GetFuel()), Global.UIPositions[1], Color.Yellow);
             else
                 spriteBatch.DrawString(uiFont, (ScreenManager.Player.GetFuel()), Global.UIPositions[2], Color.Red);
@@ -857,9 +859,8 @@ namespace GameStateManagement
             }
             if (astUpBoundX > 0 && astUpBoundY > 0)
             {
-                // The text is rebuilt only when both bounds changed or were reset, so the cargo
-                // count can lag if only one dimension changes.
-                if ((oldAstUpBoundX == -1 || (oldAstUpBoundX != astUpBoundX)) && (oldAstUpBoundY == -1 || (oldAstUpBoundY != astUpBoundY)))
+                // The text is rebuilt when either bound changed or was reset.
+                if ((oldAstUpBoundX == -1 || (oldAstUpBoundX != astUpBoundX)) || (oldAstUpBoundY == -1 || (oldAstUpBoundY != astUpBoundY)))
                 {
                     UpdateMineInfoText();
                 }                

@@ -51,14 +51,14 @@ namespace GameStateManagement
         {
             String str = "";
 
-            // Assumes Names and Scores hold at least limit entries; fewer makes indexing throw.
+            // Rows past the end of shorter lists show as empty.
             for (int x = 0; x <= limit - 1; x++)
             {
                 // Only the last row skips the trailing newline, so five rows give four line
                 // breaks.
                 if (x != limit - 1)
                 {
-                    if (Names[x] == null || Names[x] == "")
+                    if (x >= Scores.Count || Names[x] == null || Names[x] == "")
                     {
                         str += (x + 1).ToString() + ".  <empty>\n";
                     }
@@ -69,7 +69,7 @@ namespace GameStateManagement
                 }
                 else
                 {
-                    if (Names[x] == null || Names[x] == "")
+                    if (x >= Scores.Count || Names[x] == null || Names[x] == "")
                     {
                         str += (x + 1).ToString() + ".  <empty>";
                     }
@@ -114,20 +114,19 @@ namespace GameStateManagement
             // An empty table just takes the first score; later scores are ranked against it.
             if (Scores.Count > 0)
             {
-                // This loop indexes up to limit - 1, so it expects the table to already hold limit
-                // entries.
+                // A table shorter than limit takes a lower score at its end.
                 for (int j = 0; j <= limit - 1; j++)
                 {
                     // Using >= puts a tied new score above the older one.
-                    if (score >= Scores[j])
+                    if (j == Scores.Count || score >= Scores[j])
                     {
                         Scores.Insert(j, score);
-                        // Insert pushes the list to limit + 1 items, so removing index limit drops
-                        // the lowest to keep the size fixed.
-                        Scores.RemoveAt(limit);
+                        // Once the list holds limit + 1 items, removing index limit drops the
+                        // lowest to keep the size fixed.
+                        if (Scores.Count > limit) Scores.RemoveAt(limit);
 
                         Names.Insert(j, name);
-                        Names.RemoveAt(limit);
+                        if (Names.Count > limit) Names.RemoveAt(limit);
                         break;
                     }
                 }

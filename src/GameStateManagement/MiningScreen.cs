@@ -165,7 +165,7 @@ namespace GameStateManagement
             {
                 // Moves down the column, and to the next column after the last row, until a
                 // non-space tile is found. Running off the grid throws, and the catch ends the
-                // screen.
+                // round with what was mined.
                 while (asteroid[bx, by].Name == "SpaceTile")
                 {
                     if (firstBlock)
@@ -183,6 +183,7 @@ namespace GameStateManagement
             }
             catch (System.Exception)
             {
+                finished = true;
                 ExitScreen();
             }
            
@@ -211,9 +212,8 @@ namespace GameStateManagement
                 // prompt texture in BTNS.
                 DPADBtn = DorvaBex.Program.Rand.Next(0, 4);
                 REGBtn = DorvaBex.Program.Rand.Next(0, 4);
-                // Reaching the last index ends the round, so the column at asteroidXUb is never
-                // mined.
-                if (bx < asteroidXUb)
+                // Moving past the last index ends the round.
+                if (bx <= asteroidXUb)
                 {
                     SkipSpaceTiles();
                 }
@@ -252,10 +252,10 @@ namespace GameStateManagement
                     if (CheckWatch() > maxBlockTime)
                     {
                         nextBlock = true;
-                            // Clamping to asteroidXUb with i < laserMax leaves the last column out
-                            // of the timeout marking.
+                            // Clamping to one past asteroidXUb with i < laserMax keeps the last
+                            // column in the timeout marking.
                             int laserMax = bx + laserWidth;
-                            if (laserMax > asteroidXUb) laserMax = asteroidXUb;
+                            if (laserMax > asteroidXUb) laserMax = asteroidXUb + 1;
                             // A column the player hit (value 1) keeps its state; otherwise its
                             // remaining blocks turn red (-1) when the time runs out.
                             if (hitBlock[bx, by] == 0)

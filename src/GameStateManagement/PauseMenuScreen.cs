@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -108,16 +109,16 @@ namespace GameStateManagement
                         text.WriteLine(player.Credits);
                         text.WriteLine(player.Structure);
                         text.WriteLine(player.LaserWidth);
-                        text.WriteLine(player.Pos.X.ToString()+","+player.Pos.Y.ToString());
-                        text.WriteLine(player.SpawnPos.X.ToString() + "," + player.SpawnPos.Y.ToString());
+                        text.WriteLine(player.Pos.X.ToString(CultureInfo.InvariantCulture)+","+player.Pos.Y.ToString(CultureInfo.InvariantCulture));
+                        text.WriteLine(player.SpawnPos.X.ToString(CultureInfo.InvariantCulture) + "," + player.SpawnPos.Y.ToString(CultureInfo.InvariantCulture));
                         text.WriteLine(player.WayPointName);
-                        text.WriteLine(player.WayPoint.X.ToString() + "," + player.WayPoint.Y.ToString());
+                        text.WriteLine(player.WayPoint.X.ToString(CultureInfo.InvariantCulture) + "," + player.WayPoint.Y.ToString(CultureInfo.InvariantCulture));
 
                         // Needs at least 5 planet locations and at least 7 player elements, or
                         // indexing throws.
                         for (int i = 0; i <= 4; i++)
                         {
-                            text.WriteLine(planets[i].X.ToString() + "," + planets[i].Y.ToString());
+                            text.WriteLine(planets[i].X.ToString(CultureInfo.InvariantCulture) + "," + planets[i].Y.ToString(CultureInfo.InvariantCulture));
                         }
 
                         for (int i = 0; i <= 6; i++)

@@ -172,8 +172,7 @@ namespace GameStateManagement
                 repairMenuEntry.Text = "Repair: " + repairTotalPrice + " cr.";
             }
 
-            // Shows the planet at index, which is also the one stored as the waypoint after the
-            // last selection.
+            // Shows the planet at index, which the next selection stores as the waypoint.
             waypointMenuEntry.Text = "Set travel waypoint to: " + Planets[index];
 
             // 3 is the max Laserlevel since 3 is the max Laserwidth
@@ -276,13 +275,13 @@ namespace GameStateManagement
 
         void WaypointMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
-            // Steps through the planets in a cycle, wrapping from the last index back to 0. The
-            // first selection skips index 0, because index starts there.
-            if (index == Planets.GetUpperBound(0)) index = 0;
-            else index++;
-
             ScreenManager.Player.WayPointName = Planets[index];
             ScreenManager.Player.WayPoint = Locations[index];
+
+            // Steps through the planets in a cycle, wrapping from the last index back to 0, so the
+            // entry then offers the next planet.
+            if (index == Planets.GetUpperBound(0)) index = 0;
+            else index++;
             ScreenManager.Player.GoingToWayPoint = true;
             DorvaBex.Program.message = Global.strings[1];
             DorvaBex.Program.drawMessage = true;

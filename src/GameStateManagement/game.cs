@@ -422,7 +422,7 @@ namespace GameStateManagement
         #region Update and Draw
 
         public float rot;
-        float scaleinc;
+        float scaleinc = 0.0005f;
         float scale = 1.75f;
         /// <summary>
         /// Updates the loading screen.

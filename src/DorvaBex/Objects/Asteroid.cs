@@ -21,7 +21,7 @@ namespace DorvaBex.Objects
         public Asteroid(ref Block[] allBlocks)
         {
             int sizeX, sizeY;
-            int randSize = Program.Rand.Next(0, 2);
+            int randSize = Program.Rand.Next(0, 3);
 
             // Random.Next excludes its upper bound, so a range of 3 to 5 gives 3 or 4.
             sizeX = Program.Rand.Next(MinSizeDim[randSize], MaxSizeDim[randSize]);

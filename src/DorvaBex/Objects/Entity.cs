@@ -635,7 +635,7 @@ namespace DorvaBex.Objects
             }
             if (EnRotation < 0)
             {
-                EnRotation = 6.2831855F - EnRotation;
+                EnRotation = 6.2831855F + EnRotation;
             }
 
       
