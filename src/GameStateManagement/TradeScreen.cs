@@ -294,10 +294,10 @@ namespace GameStateManagement
                     if (Keyboard.GetState().IsKeyDown(Keys.X) ||
                         GamePad.GetState(ControllingPlayer.Value).IsButtonDown(Buttons.X))
                     {
-                        // One unit needs planet stock, credits of at least the unit price, and free
+                        // One unit needs planet stock, more credits than the unit price, and free
                         // cargo space.
                         if (Prices[Planet].PlanetElementCounts[index] > 0 &&
-                            ScreenManager.Player.Credits >= Prices[Planet].PlanetElementPrices[index] &&
+                            ScreenManager.Player.Credits > Prices[Planet].PlanetElementPrices[index] &&
                             ScreenManager.Player.IsCargoSpaceAvailable())
                         {
                             ScreenManager.Player.Elements[index]++;
