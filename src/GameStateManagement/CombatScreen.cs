@@ -129,7 +129,7 @@ namespace GameStateManagement
             player.RestoreOriginalGridPositions();
             enemy.RestoreOriginalGridPositions();
             // Half a turn (pi radians), so the enemy's grid points down toward the player.
-            enemy.Rotate(3.1415927f); // Enemy faces the player
+            enemy.Rotate(MathHelper.Pi); // Enemy faces the player
 
             // Random X from 350 to 999 for each ship. Player Y 550 and enemy Y 100 keep the ships
             // on opposite sides of the divider.

@@ -314,15 +314,15 @@ namespace GameStateManagement
             gameworld.BlockH = MapHeight;
             //setup planet names (via array)
             PlanetTrading = new PlanetPrices[MaxPlanets];
-            PlanetLocations = new Vector2[5];
-            PlanetNames = new string[5];
+            PlanetLocations = new Vector2[MaxPlanets];
+            PlanetNames = new string[MaxPlanets];
             PlanetNames[0] = "Planet London";
             PlanetNames[1] = "Planet Manhattan";
             PlanetNames[2] = "Planet Tokyo";
             PlanetNames[3] = "Planet Melbourne";
             PlanetNames[4] = "Planet York";
             //setup planet trading prices
-            for (int i = 0; i <= 4; i++)
+            for (int i = 0; i <= MaxPlanets - 1; i++)
             {
                 PlanetTrading[i] = new PlanetPrices();
                 PlanetTrading[i].Name = PlanetNames[i];
@@ -608,7 +608,7 @@ namespace GameStateManagement
                     saveToLoad = -2;
                 }
                 //every 30 seconds update prices in cargobay & shops
-                if (CheckWatch() > 30 && ScreenManager.Player.AmtCargoSpaceAvailable() % ScreenManager.Player.CargoSpace == 0)
+                if (CheckWatch() > maxTime && ScreenManager.Player.AmtCargoSpaceAvailable() % ScreenManager.Player.CargoSpace == 0)
                 {
                     //make message go off
                     Program.drawMessage = false;
@@ -758,7 +758,7 @@ namespace GameStateManagement
             mobManager.Draw(ref spriteBatch, ScreenManager.Player.Pos, ref uiFont, myEffect, ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height);
             ScreenManager.Player.Draw(ref spriteBatch, nullVec);
             //draw planets
-            for (int t = 0; t <= 4; t++)
+            for (int t = 0; t <= MaxPlanets - 1; t++)
             {
                 string m;
                 Vector2 mPos;

@@ -308,8 +308,8 @@ namespace GameStateManagement
                     // Subtracting a quarter turn undoes the +90 from GetDegreeToTarget, so
                     // rotation 0 gives (0, -1), straight up. Velocity is rebuilt each frame from
                     // the rotation.
-                    Mobs[i].MyShip.Velocity.X = (float)Math.Cos(Mobs[i].MyShip.Rotation - 1.57079633f);
-                    Mobs[i].MyShip.Velocity.Y = (float)Math.Sin(Mobs[i].MyShip.Rotation - 1.57079633f);
+                    Mobs[i].MyShip.Velocity.X = (float)Math.Cos(Mobs[i].MyShip.Rotation - MathHelper.PiOver2);
+                    Mobs[i].MyShip.Velocity.Y = (float)Math.Sin(Mobs[i].MyShip.Rotation - MathHelper.PiOver2);
                     Mobs[i].MyShip.Velocity *= Mobs[i].MyShip.TopSpeed * Mobs[i].MyShip.Acceleration;
                     Mobs[i].MyShip.Pos += Mobs[i].MyShip.Velocity;
 
@@ -346,8 +346,8 @@ namespace GameStateManagement
                     // recomputes every frame.
                     if (Mobs[i].MyShip.Velocity == Vector2.Zero)
                     {
-                        Mobs[i].MyShip.Velocity = new Vector2((float)Math.Cos(Mobs[i].MyShip.Rotation - 1.57079633f),
-                                                          (float)Math.Sin(Mobs[i].MyShip.Rotation - 1.57079633f)) * (Mobs[i].MyShip.TopSpeed 
+                        Mobs[i].MyShip.Velocity = new Vector2((float)Math.Cos(Mobs[i].MyShip.Rotation - MathHelper.PiOver2),
+                                                          (float)Math.Sin(Mobs[i].MyShip.Rotation - MathHelper.PiOver2)) * (Mobs[i].MyShip.TopSpeed 
                                                           * Mobs[i].MyShip.Acceleration);
                     }
                     Mobs[i].MyShip.Pos += Mobs[i].MyShip.Velocity;

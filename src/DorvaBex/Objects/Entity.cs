@@ -623,19 +623,19 @@ namespace DorvaBex.Objects
         {
 
             if (RotationAngle < 0)
-                EnRotation += 6.2831855F + RotationAngle;
+                EnRotation += MathHelper.TwoPi + RotationAngle;
             else
                 EnRotation += RotationAngle;
 
             // reset the Angle when too high or too low
-            if (EnRotation > 6.2831855F)
+            if (EnRotation > MathHelper.TwoPi)
             {
-                float a = EnRotation - 6.2831855F;
+                float a = EnRotation - MathHelper.TwoPi;
                 EnRotation = a;
             }
             if (EnRotation < 0)
             {
-                EnRotation = 6.2831855F + EnRotation;
+                EnRotation = MathHelper.TwoPi + EnRotation;
             }
 
       
