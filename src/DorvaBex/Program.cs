@@ -41,16 +41,12 @@ namespace DorvaBex
 
         public static int GetTextureSlot(string mn)
         {
-            int n = (int)mn[0];
-            int r = n - ASCII;
-            return r;
+            return mn[0] - ASCII;
         }
 
         public static char GetTextureName(int slot)
         {
-            int l = (int)(ASCII + slot);
-            char c = (char)l;
-            return c;
+            return (char)(ASCII + slot);
         }
 
         public static bool IsNotEnvironmentTile(string name)

@@ -160,7 +160,6 @@ namespace GameStateManagement
             {
                 GraphicsDeviceService = (IGraphicsDeviceService)ScreenManager.Game.Services.GetService(typeof(IGraphicsDeviceService))
             };
-            myEffect = new ParticleEffect();
             menutheme = content.Load<Song>("Audio/Music/MenuIntro");
             pausetheme = content.Load<Song>("Audio/Music/MenuPause");
             
@@ -536,13 +535,12 @@ namespace GameStateManagement
                             {
                                 foreach (Vector2 gun in enemyGunPositions)
                                 {
-                                    Vector2 gunPos = gun;
                                     Vector2 edges = enemyPos;
                                     // Moves each gun offset to the enemy's lower edge, so missiles
                                     // spawn below the hull rather than inside it.
                                     edges.X += 16;
                                     edges.Y += (enemy.Grid.GetUpperBound(1) * 16);
-                                    enemyMissiles.Add(gunPos + edges);
+                                    enemyMissiles.Add(gun + edges);
                                     enemyMissileRot.Add((float)Program.Rand.NextDouble());
                                     sfxFire.Play();
                                 }
@@ -662,8 +660,7 @@ namespace GameStateManagement
                     // One missile per gun, offset from the ship's screen position.
                     foreach (Vector2 gun in playerGunPositions)
                     {
-                        Vector2 gunPos = gun;
-                        playerMissiles.Add(gunPos + playerPos);
+                        playerMissiles.Add(gun + playerPos);
                         playerMissileRot.Add((float)Program.Rand.NextDouble());
                         sfxFire.Play();
                     }

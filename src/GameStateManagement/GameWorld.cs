@@ -127,15 +127,14 @@ namespace GameStateManagement
         public void DrawMap(ref SpriteBatch sb, Vector2 CamPos, int ScreenWidth, int ScreenHeight, ref bool explode, Block highlightTile, ref Block[] allBlocks, ref Block[,] asteroidTiles)
         {
             int lbound_x, lbound_y, ubound_x, ubound_y;
-            Vector2 pCamPos = CamPos;
 
             // Turns the screen rectangle around the camera into tile indices. Then +1 covers the
             // partly visible edge tile and clamping keeps it inside the map. E.g. camera (800,
             // 600) on 1280x720 gives columns 10-91 and rows 15-61.
-            lbound_x = (int)pCamPos.X - ScreenWidth / 2;
-            lbound_y = (int)pCamPos.Y - ScreenHeight / 2;
-            ubound_x = (int)pCamPos.X + ScreenWidth / 2;
-            ubound_y = (int)pCamPos.Y + ScreenHeight / 2;
+            lbound_x = (int)CamPos.X - ScreenWidth / 2;
+            lbound_y = (int)CamPos.Y - ScreenHeight / 2;
+            ubound_x = (int)CamPos.X + ScreenWidth / 2;
+            ubound_y = (int)CamPos.Y + ScreenHeight / 2;
 
             lbound_x /= 16;
             lbound_y /= 16;
@@ -156,12 +155,6 @@ namespace GameStateManagement
 
             if (ubound_y >= BlockH)
                 ubound_y = BlockH - 1;
-
-            int width = BlockW / 16;
-            int height = BlockH / 16;
-
-            int zoneblockw = BlockW / width;
-            int zoneblockh = BlockH / height;
 
             for (int x = lbound_x; x <= ubound_x; x++)
             {

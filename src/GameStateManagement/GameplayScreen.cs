@@ -106,7 +106,6 @@ namespace GameStateManagement
         List<SoundEffectInstance> sfxRadioInstance = new List<SoundEffectInstance>();
         Vector2 nullVec = new Vector2(-1,-1);
         public int saveToLoad = -1;
-        string mineStartMsg = "PRESS   ";
         List<Vector2> bgVec = new List<Vector2>();
         public GameplayScreen(int save)
         {
@@ -246,7 +245,7 @@ namespace GameStateManagement
         }
         void MakeMobs()
         {
-            mobManager = new MobManager(ref t, ref picInfo, PlanetLocations, (ushort)106, (ushort)100, MapWidth, MapHeight);
+            mobManager = new MobManager(ref t, ref picInfo, PlanetLocations, 106, 100, MapWidth, MapHeight);
         }
         void StartWatch()
         {
@@ -267,7 +266,6 @@ namespace GameStateManagement
                 GraphicsDeviceService = (IGraphicsDeviceService)ScreenManager.Game.Services.GetService(typeof(IGraphicsDeviceService))
             };
             //load particleeffect
-            myEffect = new ParticleEffect();
             myEffect = content.Load<ParticleEffect>(@"EffectLibrary\BeamMeUp");
             // The effect must load its own content before Initialise, or its emitters have no
             // textures.
@@ -403,8 +401,7 @@ namespace GameStateManagement
             }
             //add mobs, we need cities and planets first.
             MakeMobs();
-            Rectangle r;
-            r = new Rectangle(0,0,ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height); //we can make this bigger for FadeScreen.
+            Rectangle r = new Rectangle(0,0,ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height); //we can make this bigger for FadeScreen.
             //this will detect when the player can see a planet for loading/unloading.
             m_camera = new Camera(r);
             //start the 30second timer
@@ -664,8 +661,7 @@ namespace GameStateManagement
                     ScreenManager.AddScreen(new PopupBoxScreen(Global.strings[0], 2), ControllingPlayer);
                 }
             }
-            float p1 = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            myEffect.Update(p1);
+            myEffect.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
         }
         private Texture2D[] GetXboxButtons()
         {
@@ -760,12 +756,6 @@ namespace GameStateManagement
             //draw planets
             for (int t = 0; t <= MaxPlanets - 1; t++)
             {
-                string m;
-                Vector2 mPos;
-
-                m = PlanetNames[t];
-
-                mPos = planetFont.MeasureString(m);
                 spriteBatch.DrawString(planetFont, PlanetNames[t], PlanetLocations[t] - new Vector2(256, 256), Color.White);
             }
             // The stats panel sits above the ship, raised 16 units for each row of the ship grid
@@ -874,7 +864,6 @@ namespace GameStateManagement
                     spriteBatch.Draw(notifyBg, new Vector2(0, p.Y - 16), Color.White);
                     spriteBatch.DrawString(notifyFont, mineMsg, p, Color.Yellow);
                     spriteBatch.DrawString(notifyFont, scanMsg, p + new Vector2(0,60), Color.Cyan);
-                    Vector2 ps = notifyFont.MeasureString(mineStartMsg);
                     Vector2 pa = Vector2.Zero;
                     pa.X = (ScreenManager.GraphicsDevice.Viewport.Width / 2) - 212; //text is 322 - 536 220 length... in pixels
                     pa.Y = 75;
@@ -899,7 +888,6 @@ namespace GameStateManagement
                 p.Y = 100;
                 spriteBatch.Draw(notifyBgSmall, new Vector2(0, p.Y - 16), Color.White);
                 spriteBatch.DrawString(notifyFont, Global.strings[4], p, Color.Orange);
-                Vector2 ps = notifyFont.MeasureString(Global.strings[5]);
                 Vector2 pa = Vector2.Zero;
                 pa.X = (ScreenManager.GraphicsDevice.Viewport.Width / 2) - 220; //text is 322 - 536 220 length... in pixels
                 pa.Y = 75;

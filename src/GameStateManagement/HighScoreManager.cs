@@ -107,8 +107,7 @@ namespace GameStateManagement
         }
         public void AddScore(String name, int score)
         {
-            int temp;
-            temp = limit;
+            int temp = limit;
             limit = 5;
 
             // An empty table just takes the first score; later scores are ranked against it.

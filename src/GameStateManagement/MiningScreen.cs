@@ -217,7 +217,7 @@ namespace GameStateManagement
                 {
                     SkipSpaceTiles();
                 }
-                else finished = true; ;
+                else finished = true;
             }
         }
 

@@ -81,8 +81,6 @@ namespace GameStateManagement
         /// </summary>
         void SaveGameMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {        
-            FileAction action = null;
-
             // Trial mode blocks saving unless Global.WINDOWSFLAG is set.
             if(Guide.IsTrialMode && Global.WINDOWSFLAG == false)
             {
@@ -97,8 +95,7 @@ namespace GameStateManagement
 
             if (Global.SaveDevice.IsReady)
             {
-                // action is always null here, so the lambda is assigned and passed on.
-                Global.SaveDevice.Save(Global.containerName, Global.fileName_Game, action ?? (action = stream =>
+                Global.SaveDevice.Save(Global.containerName, Global.fileName_Game, stream =>
                 {
                     using (StreamWriter text = new StreamWriter(stream))
                     {
@@ -132,11 +129,10 @@ namespace GameStateManagement
                             {
                                 tileString.Append(world.Tiles[y, x].Slot);
                             }
-                            string displayString = tileString.ToString();
-                            text.WriteLine(displayString);
+                            text.WriteLine(tileString.ToString());
                         }
                     }
-                }));
+                });
                 MenuEntries[1].Text = "s a v e d!"; 
             }
             else

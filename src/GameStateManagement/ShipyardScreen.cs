@@ -149,7 +149,7 @@ namespace GameStateManagement
             // Two copies of the background start 2048 pixels apart and share one wrap point, so
             // one always follows the other down the screen.
             scrollv.Add(new Vector2(0, -3376));
-            scrollv.Add(new Vector2(0, 0 - (1328)));
+            scrollv.Add(new Vector2(0, -1328));
         }
 
 
@@ -260,7 +260,7 @@ namespace GameStateManagement
 
             // Re-enables browsing half a second after the last move, so a held direction steps at
             // most twice per second.
-            if (CheckWatch() > 1d/2d)
+            if (CheckWatch() > 0.5)
             {
                 StartWatch();
                 canMove = true;
@@ -437,11 +437,10 @@ namespace GameStateManagement
         /// </summary>
         void CenterText(ref SpriteBatch sb, string msg, float y, Color c)
         {
-            string message = msg;
-            Vector2 textsize = sf.MeasureString(message);
+            Vector2 textsize = sf.MeasureString(msg);
 
             Vector2 position = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, y);
-            sb.DrawString(sf, message, position - textsize / 2, c);
+            sb.DrawString(sf, msg, position - textsize / 2, c);
         }
 
         private void UpdateShipyardText()

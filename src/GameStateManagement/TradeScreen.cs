@@ -364,17 +364,15 @@ namespace GameStateManagement
         /// </summary>
         private void CenterText(ref SpriteBatch sb, String msg, float y, Color c)
         {            
-            String S = msg;
-            Vector2 Pos = sf.MeasureString(S);
+            Vector2 size = sf.MeasureString(msg);
             Vector2 Vec = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, y);
-            sb.DrawString(sf, S, Vec - (Pos / 2), c);
+            sb.DrawString(sf, msg, Vec - (size / 2), c);
         }
         private void CenterTextBig(ref SpriteBatch sb, String msg, float y, Color c)
         {
-            String S = msg;
-            Vector2 Pos = sf2.MeasureString(S);
+            Vector2 size = sf2.MeasureString(msg);
             Vector2 Vec = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, y);
-            sb.DrawString(sf2, S, Vec - (Pos / 2), c);
+            sb.DrawString(sf2, msg, Vec - (size / 2), c);
         }
         /// <summary>
         /// Call this after any change to index, stock, hold or credits, because Draw shows only

@@ -252,9 +252,7 @@ namespace DorvaBex.Objects
 
             // Assumes 16 px blocks, e.g. a 4x3 grid centres at (32, 24).
             EnCenterPoint = new Vector2(EnWidth*16 / 2, Height*16 / 2);
-            int a = EnWidth * Height;
-
-            drawVectors = new Vector2[a];
+            drawVectors = new Vector2[EnWidth * Height];
         }
         #region Inventory
         /// <summary>
@@ -630,8 +628,7 @@ namespace DorvaBex.Objects
             // reset the Angle when too high or too low
             if (EnRotation > MathHelper.TwoPi)
             {
-                float a = EnRotation - MathHelper.TwoPi;
-                EnRotation = a;
+                EnRotation -= MathHelper.TwoPi;
             }
             if (EnRotation < 0)
             {
