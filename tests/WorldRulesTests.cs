@@ -20,7 +20,7 @@ namespace DorvaBex.Tests
             {
                 GameplayScreen game = h.NewGame();
                 Block[] blocks = GameHarness.Field<Block[]>(game, "allBlocks");
-                Texture2D[] textures = GameHarness.Field<Texture2D[]>(game, "t");
+                Texture2D[] textures = GameHarness.Field<Texture2D[]>(game, "blockTextures");
                 Block rock = blocks[Program.GetTextureSlot("r")];
 
                 int suns = 2, planets = 5;

@@ -27,10 +27,10 @@ namespace DorvaBex
             ASCII = 97;
 
         private const string
-                a = "SpaceTile",
-                b = "MarsTile",
-                c = "JupiterTile",
-                d = "SunTile";
+                SpaceTile = "SpaceTile",
+                MarsTile = "MarsTile",
+                JupiterTile = "JupiterTile",
+                SunTile = "SunTile";
         static void Main(string[] args)
         {
             using (Core game = new Core())
@@ -51,7 +51,7 @@ namespace DorvaBex
 
         public static bool IsNotEnvironmentTile(string name)
         {
-            if (name != a && name != b && name != c && name != d)
+            if (name != SpaceTile && name != MarsTile && name != JupiterTile && name != SunTile)
                 return true;
             else
                 return false;
@@ -59,9 +59,9 @@ namespace DorvaBex
 
         public static bool IsPlanetTile(string name)
         {
-            if (name == b)
+            if (name == MarsTile)
                 return true;
-            else if (name == c)
+            else if (name == JupiterTile)
                 return true;
             else
                 return false;

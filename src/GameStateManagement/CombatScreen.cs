@@ -28,9 +28,9 @@ namespace GameStateManagement
         private Stopwatch enemywatch = new Stopwatch();
         private Stopwatch timer = new Stopwatch();
 
-        private const string msg1 = "Enemy was destroyed!";
-        private const string msg2 = "You were destroyed!";
-        private const string msg3 = "Starting in... ";
+        private const string enemyDestroyedMessage = "Enemy was destroyed!";
+        private const string playerDestroyedMessage = "You were destroyed!";
+        private const string countdownMessage = "Starting in... ";
 
         private ContentManager content;
         private float pauseAlpha;
@@ -141,7 +141,7 @@ namespace GameStateManagement
             scrollv.Add(new Vector2(0, -3376));
             scrollv.Add(new Vector2(0, -1328));
 
-            UpdatePlyrHPString();
+            UpdatePlayerHPString();
             UpdatePlayerPercentString();
             UpdateEnemyPercentString();
             UpdateEnemyHPString();
@@ -414,7 +414,7 @@ namespace GameStateManagement
                     // Damage to the player uses the inverse ratio with a factor of 16 and no cap.
                     // A ratio of 2 gives 32.
                     player.SetDamage((int)(16 * (enemy.MaxStructure / player.MaxStructure)));
-                    UpdatePlyrHPString();
+                    UpdatePlayerHPString();
                     UpdatePlayerPercentString();
                 }
             }
@@ -672,7 +672,7 @@ namespace GameStateManagement
         #endregion
 
         #region Accessors
-        private void UpdatePlyrHPString()
+        private void UpdatePlayerHPString()
         {
             playerHP = "HP: " + player.GetStructurePercent() + "%";
         }
@@ -753,17 +753,17 @@ namespace GameStateManagement
             // countdown.
             if (tickingDown && enemy.Structure <= 0)
             {
-                spriteBatch.DrawString(combatFont, msg1, new Vector2(720, 340), Color.White);
+                spriteBatch.DrawString(combatFont, enemyDestroyedMessage, new Vector2(720, 340), Color.White);
             }
             else if (tickingDown && player.Structure <= 0)
             {
-                spriteBatch.DrawString(combatFont, msg2, new Vector2(720, 340), Color.White);
+                spriteBatch.DrawString(combatFont, playerDestroyedMessage, new Vector2(720, 340), Color.White);
             }
             else if (tickingDown && player.Structure >= 0)
             {
                 // Whole seconds elapsed are subtracted from 3, giving the displayed sequence 3, 2,
                 // 1.
-                spriteBatch.DrawString(combatFont, msg3 + (3 - timer.Elapsed.Seconds), new Vector2(720, 340), Color.White);
+                spriteBatch.DrawString(combatFont, countdownMessage + (3 - timer.Elapsed.Seconds), new Vector2(720, 340), Color.White);
             }
 
             // The sprite batch ends before the particle renderer draws, so the effects appear

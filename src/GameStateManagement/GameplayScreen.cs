@@ -29,7 +29,7 @@ namespace GameStateManagement
         //used to store all the blocks
         Block[] allBlocks = new Block[26];
         //used to store all the textures
-        Texture2D[] t = new Texture2D[26];
+        Texture2D[] blockTextures = new Texture2D[26];
         //tiles of the asteroid currently in view, used for mining
         Block[,] asteroidTiles = new Block[128, 128];
 
@@ -40,7 +40,7 @@ namespace GameStateManagement
         //drawing the cargo manifest
         SpriteBatch spriteBatch;
         //fonts for use in the game
-        SpriteFont sf;
+        SpriteFont debugFont;
         SpriteFont uiFont;
         SpriteFont notifyFont;
         SpriteFont planetFont;
@@ -122,11 +122,11 @@ namespace GameStateManagement
                 //if the texture is missing, leave the slot empty
                 try
                 {
-                    t[t1] = content.Load<Texture2D>("BlockTextures/" + Program.GetTextureName(t1));
+                    blockTextures[t1] = content.Load<Texture2D>("BlockTextures/" + Program.GetTextureName(t1));
                 }
                 catch
                 {
-                    t[t1] = null;
+                    blockTextures[t1] = null;
                 }
             }
         }
@@ -143,7 +143,7 @@ namespace GameStateManagement
             for (int t1 = 0; t1 <= 25; t1++)
             {
                 allBlocks[t1] = new Block();
-                allBlocks[t1].Graphic = t[t1];
+                allBlocks[t1].Graphic = blockTextures[t1];
                 allBlocks[t1].Name = picInfo[t1].Name;
                 allBlocks[t1].Description = picInfo[t1].Desc;
                 allBlocks[t1].Stackable = picInfo[t1].Stackable;
@@ -220,7 +220,7 @@ namespace GameStateManagement
                 Block b = new Block();
                 // The slot is looked up per line; a name GetTextureSlot cannot resolve fails here,
                 // before the block is added.
-                b.Graphic = t[DorvaBex.Program.GetTextureSlot(line)];
+                b.Graphic = blockTextures[DorvaBex.Program.GetTextureSlot(line)];
                 b.Name = picInfo[DorvaBex.Program.GetTextureSlot(line)].Name;
                 b.Description = picInfo[DorvaBex.Program.GetTextureSlot(line)].Desc;
                 b.Stackable = picInfo[DorvaBex.Program.GetTextureSlot(line)].Stackable;
@@ -245,7 +245,7 @@ namespace GameStateManagement
         }
         void MakeMobs()
         {
-            mobManager = new MobManager(ref t, ref picInfo, PlanetLocations, 106, 100, MapWidth, MapHeight);
+            mobManager = new MobManager(ref blockTextures, ref picInfo, PlanetLocations, 106, 100, MapWidth, MapHeight);
         }
         void StartWatch()
         {
@@ -284,7 +284,7 @@ namespace GameStateManagement
             LoadXMLBlockInfo();
             LoadAllBlocks();
             //load fonts
-            sf = content.Load<SpriteFont>("debugFont");
+            debugFont = content.Load<SpriteFont>("debugFont");
             uiFont = content.Load<SpriteFont>("uiFont");
             notifyFont = content.Load<SpriteFont>("notifyFont");
             planetFont = content.Load<SpriteFont>("planetFont");
@@ -328,7 +328,7 @@ namespace GameStateManagement
             if (saveToLoad == -1)
             {
                 CreatePlayerShip("");
-                gameworld.Generate(ref t, ref allBlocks, MaxSuns, MaxPlanets, ref PlanetNames, ref PlanetLocations);
+                gameworld.Generate(ref blockTextures, ref allBlocks, MaxSuns, MaxPlanets, ref PlanetNames, ref PlanetLocations);
                 ScreenManager.Player.Pos = PlanetLocations[0];
                 ScreenManager.Player.SpawnPos = PlanetLocations[0];
                 ScreenManager.Player.WayPoint = PlanetLocations[0];
@@ -690,12 +690,12 @@ namespace GameStateManagement
                 //minings
                 if ((astUpBoundX > 0 && astUpBoundY > 0) && (GamePad.GetState(ControllingPlayer.Value).IsButtonDown(Buttons.X) || Keyboard.GetState().IsKeyDown(Keys.X)) && ScreenManager.Player.IsCargoSpaceAvailable())
                 {
-                    ScreenManager.AddScreen(new MiningScreen(ScreenManager.Player, ref asteroidTiles, highlightBlock, highlightBlockRed, sf, GetXboxButtons(), ref explode), ControllingPlayer);
+                    ScreenManager.AddScreen(new MiningScreen(ScreenManager.Player, ref asteroidTiles, highlightBlock, highlightBlockRed, debugFont, GetXboxButtons(), ref explode), ControllingPlayer);
                 }
                 if (mobManager.OverPlanet && (GamePad.GetState(ControllingPlayer.Value).IsButtonDown(Buttons.Y) || Keyboard.GetState().IsKeyDown(Keys.Y)))
                 {
                     Global.sfxLanding.Play();
-                    ScreenManager.AddScreen(new PlanetMenuScreen(ScreenManager.Player, PlanetNames, PlanetLocations, ref t, GetXboxButtons(), picInfo, Global.PlanetTheme, Global.PauseTheme, Global.MenuTheme, CurrentDock, ref PlanetTrading), ControllingPlayer);
+                    ScreenManager.AddScreen(new PlanetMenuScreen(ScreenManager.Player, PlanetNames, PlanetLocations, ref blockTextures, GetXboxButtons(), picInfo, Global.PlanetTheme, Global.PauseTheme, Global.MenuTheme, CurrentDock, ref PlanetTrading), ControllingPlayer);
                 }
                 //move base about
                 UpdatePlayer();

@@ -53,9 +53,9 @@ namespace GameStateManagement
         string[] Planets;
         Microsoft.Xna.Framework.Vector2[] Locations;
 
-        Microsoft.Xna.Framework.Graphics.Texture2D[] txs;
+        Microsoft.Xna.Framework.Graphics.Texture2D[] textures;
         Microsoft.Xna.Framework.Graphics.Texture2D[] BTNS;
-        DorvaBex.Parse.TextureData[] pi;
+        DorvaBex.Parse.TextureData[] picInfo;
         DorvaBex.Parse.PlanetPrices[] Prices;
 
         int PlanetNum;
@@ -83,9 +83,9 @@ namespace GameStateManagement
 
             BTNS = btns;
 
-            txs = t;
+            textures = t;
 
-            pi = picInfo;
+            this.picInfo = picInfo;
 
             Prices = prices;
             PlanetNum = planet;
@@ -203,7 +203,7 @@ namespace GameStateManagement
         {
             // The arrays go by reference so the trade screen works on the same prices and textures
             // as this screen.
-            ScreenManager.AddScreen(new TradeScreen(ref txs, BTNS, ref pi, PlanetNum, ref Prices),
+            ScreenManager.AddScreen(new TradeScreen(ref textures, BTNS, ref picInfo, PlanetNum, ref Prices),
                                          ControllingPlayer);
        }
 
@@ -267,7 +267,7 @@ namespace GameStateManagement
 
         void ShipyardMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
-            ScreenManager.AddScreen(new ShipyardScreen(ref txs, BTNS, ref pi),
+            ScreenManager.AddScreen(new ShipyardScreen(ref textures, BTNS, ref picInfo),
                                          ControllingPlayer);
         }
 

@@ -34,17 +34,17 @@ namespace GameStateManagement
         void PromptMe()
         {
             EasyStorage.EasyStorageSettings.SetSupportedLanguages(Language.English);
-            SharedSaveDevice SaveDevice = new SharedSaveDevice();
-            ScreenManager.Game.Components.Add(SaveDevice);
-            saveDevice = SaveDevice;
+            SharedSaveDevice sharedSaveDevice = new SharedSaveDevice();
+            ScreenManager.Game.Components.Add(sharedSaveDevice);
+            saveDevice = sharedSaveDevice;
             // Forcing the response on cancel or disconnect keeps re-prompting, so the game never
             // runs without a save device.
-            SaveDevice.DeviceSelectorCanceled += (object s, SaveDeviceEventArgs e) => e.Response = SaveDeviceEventResponse.Force;
-            SaveDevice.DeviceDisconnected += (object s, SaveDeviceEventArgs e) => e.Response = SaveDeviceEventResponse.Force;
-            SaveDevice.PromptForDevice();
+            sharedSaveDevice.DeviceSelectorCanceled += (object s, SaveDeviceEventArgs e) => e.Response = SaveDeviceEventResponse.Force;
+            sharedSaveDevice.DeviceDisconnected += (object s, SaveDeviceEventArgs e) => e.Response = SaveDeviceEventResponse.Force;
+            sharedSaveDevice.PromptForDevice();
             // The main menu opens only after a device is chosen, and it is pushed for the player
             // who pressed A.
-            SaveDevice.DeviceSelected += (object s, EventArgs e) => 
+            sharedSaveDevice.DeviceSelected += (object s, EventArgs e) => 
             {
                 Global.SaveDevice = (EasyStorage.SaveDevice)s;
                 this.ScreenManager.AddScreen(new MainMenuScreen(theme), ControllingPlayer); };

@@ -26,7 +26,7 @@ namespace GameStateManagement
         /// Shared player ship; screens read and replace it, as the shipyard does on purchase.
         /// </summary>
         public Entity Player;
-        Vector2 startPos;
+        Vector2 playerPos;
 
         /// <summary>
         /// A default SpriteBatch shared by all the screens. This saves
@@ -65,8 +65,8 @@ namespace GameStateManagement
         /// </summary>
         public Vector2 PlayerPos
         {
-            get { return startPos; }
-            set { startPos = value; }
+            get { return playerPos; }
+            set { playerPos = value; }
         }
 
         public List<GameScreen> screens = new List<GameScreen>();

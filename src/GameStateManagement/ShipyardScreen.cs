@@ -40,7 +40,7 @@ namespace GameStateManagement
         private Stopwatch watch = new Stopwatch();
 
         private Texture2D back;
-        private Texture2D[] BTNS, txts;
+        private Texture2D[] BTNS, textures;
 
         /// <summary>
         /// One preview Mob per file in the ForSale folder, in the order Directory.GetFiles returns
@@ -58,7 +58,7 @@ namespace GameStateManagement
         private List<Texture2D> scroller = new List<Texture2D>();
         private List<Vector2> scrollv = new List<Vector2>();
 
-        private TextureData[] pici;
+        private TextureData[] picInfo;
 
         private MessageBoxScreen confirmBuyMessageBox;
         private SoundEffect sfx;
@@ -81,9 +81,9 @@ namespace GameStateManagement
 
             BTNS = Btns;
 
-            txts = t;
+            textures = t;
 
-            pici = picInfo;
+            this.picInfo = picInfo;
 
             // Load shipyard mobs
             string[] files = Directory.GetFiles("GameData/Mobs/ForSale/");
@@ -383,13 +383,13 @@ namespace GameStateManagement
             {
                 Block a = new Block();
 
-                a.Graphic = txts[Program.GetTextureSlot(name)];
-                a.Name = pici[Program.GetTextureSlot(name)].Name;
-                a.Description = pici[Program.GetTextureSlot(name)].Desc;
-                a.Stackable = pici[Program.GetTextureSlot(name)].Stackable;
-                a.SetStrength(pici[Program.GetTextureSlot(name)].Strength);
-                a.Weight = pici[Program.GetTextureSlot(name)].Weight;
-                a.Frequency = pici[Program.GetTextureSlot(name)].Freq;
+                a.Graphic = textures[Program.GetTextureSlot(name)];
+                a.Name = picInfo[Program.GetTextureSlot(name)].Name;
+                a.Description = picInfo[Program.GetTextureSlot(name)].Desc;
+                a.Stackable = picInfo[Program.GetTextureSlot(name)].Stackable;
+                a.SetStrength(picInfo[Program.GetTextureSlot(name)].Strength);
+                a.Weight = picInfo[Program.GetTextureSlot(name)].Weight;
+                a.Frequency = picInfo[Program.GetTextureSlot(name)].Freq;
 
                 ScreenManager.Player.LoadBlock(a);
 

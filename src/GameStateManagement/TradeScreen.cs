@@ -23,10 +23,10 @@ namespace GameStateManagement
         private ContentManager content;
         private float pauseAlpha;
         private Vector2 centerScreen;
-        private SpriteFont sf, sf2;
+        private SpriteFont sf, bigFont;
         private Texture2D back, scrollertex;
-        private Texture2D[] BTNS, txts;
-        private TextureData[] pici;
+        private Texture2D[] BTNS, textures;
+        private TextureData[] picInfo;
         private PlanetPrices[] Prices;
         private int Planet;
         private Stopwatch watch = new Stopwatch();
@@ -57,8 +57,8 @@ namespace GameStateManagement
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
             BTNS = Btns;
-            txts = t;
-            pici = picInfo;
+            textures = t;
+            this.picInfo = picInfo;
             // Both timers start running here, so the first move and the first trade are already
             // allowed.
             StartWatch();
@@ -80,7 +80,7 @@ namespace GameStateManagement
                 if (content == null)
                     content = new ContentManager(ScreenManager.Game.Services, "Content");
 
-                sf2 = content.Load<SpriteFont>("BigQuartz");
+                bigFont = content.Load<SpriteFont>("BigQuartz");
                 // The background is picked at random each time the screen loads.
                 if (DorvaBex.Program.Rand.NextDouble() < 0.5)
                     scrollertex = content.Load<Texture2D>("Background/Combat/combat1");
@@ -370,9 +370,9 @@ namespace GameStateManagement
         }
         private void CenterTextBig(ref SpriteBatch sb, String msg, float y, Color c)
         {
-            Vector2 size = sf2.MeasureString(msg);
+            Vector2 size = bigFont.MeasureString(msg);
             Vector2 Vec = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2, y);
-            sb.DrawString(sf2, msg, Vec - (size / 2), c);
+            sb.DrawString(bigFont, msg, Vec - (size / 2), c);
         }
         /// <summary>
         /// Call this after any change to index, stock, hold or credits, because Draw shows only

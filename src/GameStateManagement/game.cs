@@ -30,7 +30,7 @@ namespace GameStateManagement
         public List<Vector2> MobStartPositions = new List<Vector2>();
         public List<Vector2> MobEndPositions = new List<Vector2>();
         Rectangle wayPoint; Rectangle playerPosition; Rectangle mobPosition; Rectangle bigMobPosition;
-        Rectangle r; Rectangle s;
+        Rectangle viewBounds; Rectangle mobBounds;
         Vector2 stringOffset;
         int startX, startY;
         int mobType;
@@ -207,13 +207,13 @@ namespace GameStateManagement
             // box itself is always 1280x720.
             startX = (int)playerPos.X - ScreenWidth / 2;
             startY = (int)playerPos.Y - ScreenHeight / 2;
-            SetRectangle(ref r, startX, startY, 1280, 720);
+            SetRectangle(ref viewBounds, startX, startY, 1280, 720);
             for (int i = 0; i <= MobsToHandle - 1; i++)
             {
                 // Each ship counts as a 750x750 box from its position toward +X/+Y and is drawn
                 // only when that box touches the view.
-                SetRectangle(ref s, (int)Mobs[i].MyShip.Pos.X, (int)Mobs[i].MyShip.Pos.Y, 750, 750);
-                if (s.Intersects(r))
+                SetRectangle(ref mobBounds, (int)Mobs[i].MyShip.Pos.X, (int)Mobs[i].MyShip.Pos.Y, 750, 750);
+                if (mobBounds.Intersects(viewBounds))
                 {
                     Mobs[i].MyShip.Draw(ref sb, new Vector2(-1,-1));
                     if (Mobs[i].MyShip.Faction != cEnv)

@@ -103,15 +103,15 @@ namespace DorvaBex.Map
             if (x > 1 && y > 1)
             {                
                 Asteroid asteroid = new Asteroid(ref allBlocks);
-                Block[,] Tiles2 = asteroid.Create();
+                Block[,] asteroidTiles = asteroid.Create();
                 // An asteroid that would run past the right or bottom edge is dropped rather than
                 // clipped.
-                if (Tiles2.GetUpperBound(0) + x > BlockW - 1 || Tiles2.GetUpperBound(1) + y > BlockH - 1)
+                if (asteroidTiles.GetUpperBound(0) + x > BlockW - 1 || asteroidTiles.GetUpperBound(1) + y > BlockH - 1)
                     return; // sanity check
 
-                for (int i = 0, w = Tiles2.GetUpperBound(0); i <= w; i++)
-                    for (int j = 0, h = Tiles2.GetUpperBound(1); j <= h; j++)
-                        Tiles[x + i, y + j] = Tiles2[i, j];
+                for (int i = 0, w = asteroidTiles.GetUpperBound(0); i <= w; i++)
+                    for (int j = 0, h = asteroidTiles.GetUpperBound(1); j <= h; j++)
+                        Tiles[x + i, y + j] = asteroidTiles[i, j];
             }
             return;
         }
