@@ -113,7 +113,6 @@ namespace GameStateManagement
             enemy = e;
             mobManager = m; // For when player wins, enemy can be removed from list
             mobToRemove = attackingMob;
-            attackingMob = -1;
 
             oldPlayerRot = player.Rotation;
             oldEnemyRot = enemy.Rotation;

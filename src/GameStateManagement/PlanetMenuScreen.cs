@@ -155,7 +155,7 @@ namespace GameStateManagement
         {
             // Example: MaxFuel 10 and CurrentFuel 7.5 give 15 * 2.5 = 37.5, rounded to 38 cr
             // (Math.Round rounds a half to the even value).
-            refuelPrice = (int)Math.Round((double)(fuelPrice * (p.MaxFuel - p.CurrentFuel)), 0);
+            refuelPrice = (int)Math.Round(fuelPrice * (p.MaxFuel - p.CurrentFuel), 0);
             if (refuelPrice == 0)
                 refuelMenuEntry.Text = "You have a full tank of fuel!";
             else
